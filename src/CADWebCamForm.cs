@@ -339,12 +339,13 @@ namespace CADWebCam
                 string[] CamList;
                 Luxand.FSDKCam.GetCameraList(out CamList, out n);
 
-                // Requires cameraIndex < n. Exit only queues the shutdown, so an out-of-range
-                // index would still reach CamList[cameraIndex].
+                // Requires cameraIndex < n. Exit only queues the shutdown, so the handler returns
+                // after the box.
                 if (n == 0 || !isCameraIndex || n < cameraIndex + 1)
                 {
                     System.Windows.Forms.MessageBox.Show("Webcam não foi detectada!", "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     Application.Exit();
+                    return;
                 }
 
                 cameraName = CamList[cameraIndex];
@@ -530,10 +531,9 @@ namespace CADWebCam
                                         btnTiraFoto.Enabled = true;
 
                                         // With ReconhecerFace "N" the photo is saved automatically
-                                        // as soon as the size check passes, without waiting for
-                                        // the button. idsCad[0] would fail if no face were
-                                        // tracked.
-                                        if ((tirarFoto && idsCad.Length == 1) || (ArgReconhecerFace == "N"))
+                                        // as soon as the size check passes and a face is tracked,
+                                        // without waiting for the button.
+                                        if ((tirarFoto && idsCad.Length == 1) || (ArgReconhecerFace == "N" && idsCad.Length != 0))
                                         {
                                             btnTiraFoto.Enabled = false;
                                             btnTiraFoto.Text = "Salvando! Aguarde ...";
@@ -552,17 +552,12 @@ namespace CADWebCam
                                             needClose = true;
                                         }
                                     }
-                                    else
+                                    // The size check returns true for several faces, so this
+                                    // check runs whatever the size check answered.
+                                    if (tirarFoto && idsCad.Length > 1)
                                     {
-                                        // The size check returns true for several faces, so
-                                        // reaching this branch requires exactly one face of the
-                                        // wrong size. This multi-face message therefore cannot
-                                        // appear here.
-                                        if (tirarFoto && idsCad.Length > 1)
-                                        {
-                                            tirarFoto = false;
-                                            System.Windows.Forms.MessageBox.Show("[" + idsCad.Length.ToString() + "] Rostos Detectados! Por Gentileza reposicione a camera ou a pessoa para ter somente 1 rosto na foto!", "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                                        }
+                                        tirarFoto = false;
+                                        System.Windows.Forms.MessageBox.Show("[" + idsCad.Length.ToString() + "] Rostos Detectados! Por Gentileza reposicione a camera ou a pessoa para ter somente 1 rosto na foto!", "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     }
                                 }
                                 else
@@ -640,7 +635,7 @@ namespace CADWebCam
                                 btnTiraFoto.Text = "Tirar Foto!";
                                 btnTiraFoto.Enabled = true;
 
-                                if ((tirarFoto && localids.Length == 1) || (ArgReconhecerFace == "N"))
+                                if ((tirarFoto && localids.Length == 1) || (ArgReconhecerFace == "N" && localids.Length != 0))
                                 {
                                     btnTiraFoto.Enabled = false;
                                     btnTiraFoto.Text = "Salvando! Aguarde ...";
@@ -656,13 +651,10 @@ namespace CADWebCam
                                     needClose = true;
                                 }
                             }
-                            else
+                            if (tirarFoto && localids.Length > 1)
                             {
-                                if (tirarFoto && localids.Length > 1)
-                                {
-                                    tirarFoto = false;
-                                    System.Windows.Forms.MessageBox.Show("[" + localids.Length.ToString() + "] Rostos Detectados! Por Gentileza reposicione a camera ou a pessoa para ter somente 1 rosto na foto!", "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                                }
+                                tirarFoto = false;
+                                System.Windows.Forms.MessageBox.Show("[" + localids.Length.ToString() + "] Rostos Detectados! Por Gentileza reposicione a camera ou a pessoa para ter somente 1 rosto na foto!", "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
                         }
                         else
@@ -716,7 +708,9 @@ namespace CADWebCam
                 Luxand.FSDKCam.FinalizeCapturing();
             }
 
-            Application.Exit();
+            // Under Mono a nested loop (DoEvents, a message box) takes the quit message of an
+            // earlier Application.Exit, and the program would never end.
+            Environment.Exit(0);
         }
 
 
