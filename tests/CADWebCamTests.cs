@@ -127,7 +127,10 @@ public class CADWebCamTests
                 {
                     HttpListenerContext pedido = leitor.GetContext();
                     if (pedido.Request.Url.AbsolutePath == "/ISAPI/Streaming/channels/101/picture")
-                        pedido.Response.OutputStream.Write(File.ReadAllBytes(Rosto), 0, (int)new FileInfo(Rosto).Length);
+                    {
+                        byte[] foto = File.ReadAllBytes(Rosto);
+                        pedido.Response.OutputStream.Write(foto, 0, foto.Length);
+                    }
                     pedido.Response.Close();
                 }
             });

@@ -130,13 +130,16 @@ namespace Luxand
         public static int SetTrackerMultipleParameters(int tracker, string parameters, ref int errpos)
         {
             errpos = 0;
+            int position = 0;
             foreach (string entry in parameters.Split(';'))
             {
                 if (entry.Trim() != "" && entry.IndexOf('=') < 1)
+                {
+                    errpos = position;
                     return FSDKE_INVALID_ARGUMENT;
-                errpos += entry.Length + 1;
+                }
+                position += entry.Length + 1;
             }
-            errpos = 0;
             return trackers.ContainsKey(tracker) ? FSDKE_OK : FSDKE_INVALID_ARGUMENT;
         }
 
