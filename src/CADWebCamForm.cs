@@ -588,6 +588,7 @@ namespace CADWebCam
                                         graphics.DrawRectangle(Pens.Red, x1, y1, (int)(oFace.w * 1.2), (int)(oFace.w * 1.2));
                                     }
                                 }
+                                graphics.Dispose();
                                 pictureBox1.Image = frameImage;
                                 lbAguarde.Text = "";
                             }
@@ -683,6 +684,7 @@ namespace CADWebCam
                                 graphics.DrawRectangle(Pens.Red, x1, y1, (int)(oFace.w * 1.2), (int)(oFace.w * 1.2));
                             }
                         }
+                        graphics.Dispose();
 
                         pictureBox1.Image = frameImage;
                         lbAguarde.Text = "";
@@ -690,7 +692,7 @@ namespace CADWebCam
 
 
                     // A forced collection each frame reclaims the previous frame's Bitmap and its
-                    // GDI resources, since neither is disposed explicitly.
+                    // GDI resources, since it is not disposed explicitly.
                     System.GC.Collect();
                     Application.DoEvents();
                     continue;

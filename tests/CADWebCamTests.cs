@@ -218,14 +218,15 @@ public class CADWebCamTests
         }
     }
 
-    // Form1_Load: the licence check refuses, then the thread count is set from args[5].
+    // Form1_Load: the licence check refuses, then the thread count is set from args[5]; a webcam
+    // index with no webcam ends the handler at its box.
     [Theory]
-    [InlineData("3", 3)]
-    [InlineData("x", 1)]
-    public void LicencaRecusadaENumeroDeThreads(string threads, int esperado)
+    [InlineData("rtsp://127.0.0.1:1/cam", "3", 3)]
+    [InlineData("0", "x", 1)]
+    public void LicencaRecusadaENumeroDeThreads(string camera, string threads, int esperado)
     {
-        Assert.Equal(new[] { "Please run the License Key Wizard (Start - Luxand - FaceSDK - License Key Wizard)" },
-            Caixas(() => new FormCarregado(new[] { "rtsp://127.0.0.1:1/cam", "S", "N", "", "", threads }).Dispose()));
+        Assert.Equal("Please run the License Key Wizard (Start - Luxand - FaceSDK - License Key Wizard)",
+            Caixas(() => new FormCarregado(new[] { camera, "S", "N", "", "", threads }).Dispose())[0]);
         int numThreads = 0;
         FSDK.GetNumThreads(ref numThreads);
         Assert.Equal(esperado, numThreads);
