@@ -222,11 +222,11 @@ public class CADWebCamTests
     // index with no webcam ends the handler at its box.
     [Theory]
     [InlineData("rtsp://127.0.0.1:1/cam", "3", 3)]
-    [InlineData("0", "x", 1)]
-    public void LicencaRecusadaENumeroDeThreads(string camera, string threads, int esperado)
+    [InlineData("0", "x", 1, "Webcam não foi detectada!")]
+    public void LicencaRecusadaENumeroDeThreads(string camera, string threads, int esperado, params string[] depois)
     {
-        Assert.Equal("Please run the License Key Wizard (Start - Luxand - FaceSDK - License Key Wizard)",
-            Caixas(() => new FormCarregado(new[] { camera, "S", "N", "", "", threads }).Dispose())[0]);
+        Assert.Equal(new[] { "Please run the License Key Wizard (Start - Luxand - FaceSDK - License Key Wizard)" }.Concat(depois),
+            Caixas(() => new FormCarregado(new[] { camera, "S", "N", "", "", threads }).Dispose()));
         int numThreads = 0;
         FSDK.GetNumThreads(ref numThreads);
         Assert.Equal(esperado, numThreads);
