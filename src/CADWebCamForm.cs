@@ -596,7 +596,7 @@ namespace CADWebCam
                     }
                     else // RSTP
                     {
-                        int imageHandle1 = 0;
+                        int imageHandle = 0;
                         
                         Byte[] imageData = null;
                             int width = 0;
@@ -612,9 +612,9 @@ namespace CADWebCam
                                 continue;
                             }
 
-                            Luxand.FSDK.LoadImageFromBuffer(ref imageHandle1, imageData, width, height, stride, Luxand.FSDK.FSDK_IMAGEMODE.FSDK_IMAGE_COLOR_24BIT);
+                            Luxand.FSDK.LoadImageFromBuffer(ref imageHandle, imageData, width, height, stride, Luxand.FSDK.FSDK_IMAGEMODE.FSDK_IMAGE_COLOR_24BIT);
 
-                        Luxand.FSDK.CImage image = new Luxand.FSDK.CImage(imageHandle1);
+                        Luxand.FSDK.CImage image = new Luxand.FSDK.CImage(imageHandle);
                         
                         
                         long id = 0;
